@@ -15,6 +15,7 @@ namespace Game.Systems
         private GameState currentState;
         private int score;
         private int enemiesKilled;
+        private int wavesCompleted;
         private float gameTime;
 
         public GameState CurrentState => currentState;
@@ -36,6 +37,7 @@ namespace Game.Systems
             signalBus.Subscribe<EnemyDeathSignal>(OnEnemyDeath);
             signalBus.Subscribe<PlayerDeathSignal>(OnPlayerDeath);
             signalBus.Subscribe<VictorySignal>(OnVictory);
+            signalBus.Subscribe<WaveEndSignal>(OnWaveEnd);
 
             currentState = GameState.Playing;
             score = 0;
@@ -48,6 +50,7 @@ namespace Game.Systems
             signalBus.TryUnsubscribe<EnemyDeathSignal>(OnEnemyDeath);
             signalBus.TryUnsubscribe<PlayerDeathSignal>(OnPlayerDeath);
             signalBus.TryUnsubscribe<VictorySignal>(OnVictory);
+            signalBus.TryUnsubscribe<WaveEndSignal>(OnWaveEnd);
         }
 
         /// <summary>
@@ -70,12 +73,18 @@ namespace Game.Systems
         }
 
         /// <summary>
-        /// GameOverSignal carries the score and kills as they stand at the moment of death.
+        /// GameOverSignal carries the score and the waves completed as they stand at the moment of
+        /// death.
         /// </summary>
         private void OnPlayerDeath()
         {
             SetState(GameState.GameOver);
-            signalBus.Fire(new GameOverSignal(score, enemiesKilled));
+            signalBus.Fire(new GameOverSignal(score, wavesCompleted));
+        }
+
+        private void OnWaveEnd()
+        {
+            wavesCompleted++;
         }
 
         private void OnVictory(VictorySignal signal)

@@ -128,7 +128,7 @@ namespace Game.UI
         }
 
         /// <summary>
-        /// Установить текст метки (клавиша 1-4)
+        /// Установить текст метки (клавиша 1-5)
         /// </summary>
         public void SetKeyLabel(string key)
         {

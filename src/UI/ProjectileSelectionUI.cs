@@ -69,6 +69,8 @@ namespace Game.UI
                 }
 
                 iconUI.Initialize(projectile, iconSize);
+                // Labelled with the digit that selects it, in PlayerShooting's key order.
+                iconUI.SetKeyLabel((_projectileTypes.IndexOf(projectile) + 1).ToString());
                 // Duplicate projectile entries share one key, so the last icon created overwrites
                 // the first in the dictionary.
                 _iconElements[projectile] = iconUI;

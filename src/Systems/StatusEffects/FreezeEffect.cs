@@ -12,7 +12,7 @@ namespace Game.Systems.StatusEffects
         /// <summary>
         /// Компонент движения врага для остановки.
         /// </summary>
-        private EnemyMovement _enemyMovement;
+        private RangedEnemyMovement _enemyMovement;
 
         /// <summary>
         /// Мобильный босс (если применимо).
@@ -53,9 +53,9 @@ namespace Game.Systems.StatusEffects
 
             // Получаем компоненты движения
             _effectManager = target.GetComponent<StatusEffectManager>();
-            // Both movement types are looked up. If a target has both, only EnemyMovement is
+            // Both movement types are looked up. If a target has both, only RangedEnemyMovement is
             // stopped.
-            _enemyMovement = target.GetComponent<EnemyMovement>();
+            _enemyMovement = target.GetComponent<RangedEnemyMovement>();
             _bossMovement = target.GetComponent<MobileBossMovement>();
 
             // Включаем визуальный эффект заморозки
