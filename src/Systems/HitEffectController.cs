@@ -52,7 +52,7 @@ namespace Game.Systems
         public void PlayHitEffect()
         {
             // Остановка предыдущей анимации
-            _currentSequence?.Kill();
+            _currentSequence?.Kill(true);
 
             // Создаем новую последовательность
             _currentSequence = DOTween.Sequence();
@@ -73,12 +73,12 @@ namespace Game.Systems
         /// </summary>
         private void PlayShakeEffect()
         {
-            transform.DOPunchPosition(
+            _currentSequence.Join(transform.DOPunchPosition(
                 punch: Vector3.one * shakeStrength,
                 duration: shakeDuration,
                 vibrato: shakeVibrato,
                 elasticity: 0f
-            ).SetUpdate(false);
+            ).SetUpdate(false));
         }
 
         private void PlayScaleEffect()
@@ -87,12 +87,12 @@ namespace Game.Systems
             // leftover scale.
             Vector3 startScale = transform.localScale;
             
-            transform.DOPunchScale(
+            _currentSequence.Join(transform.DOPunchScale(
                 punch: punchScale,
                 duration: scaleDuration,
                 vibrato: shakeVibrato,
                 elasticity: 0f
-            ).SetUpdate(false).OnComplete(() => transform.localScale = startScale);
+            ).SetUpdate(false).OnComplete(() => transform.localScale = startScale));
         }
 
         private void PlayFlashEffect()
@@ -121,13 +121,13 @@ namespace Game.Systems
                 renderer.materials = materials;
 
                 // Через flashDuration секунд возвращаем оригинальные материалы
-                DOVirtual.DelayedCall(flashDuration, () =>
+                _currentSequence.Join(DOVirtual.DelayedCall(flashDuration, () =>
                 {
                     if (renderer != null && _originalMaterials.TryGetValue(renderer, out var originalMats))
                     {
                         renderer.materials = originalMats;
                     }
-                });
+                }));
             }
         }
 

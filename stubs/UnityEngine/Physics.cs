@@ -83,7 +83,8 @@ namespace UnityEngine
         }
 
         // Sets body on top of the highest solid collider below that its solid colliders (or only `only`)
-        // were above before moving by move and now reach; true when one stands on such a collider.
+        // were above before moving by move, or hold their lowest centre above, and now reach (so a body pushed
+        // slightly into the ground is set back on top, as Unity's depenetration does); true when one stands on one.
         internal static bool Land(Transform body, Collider only, Vector3 move)
         {
             var own = new List<Collider>(body.GetComponentsInChildren<Collider>());
@@ -103,7 +104,7 @@ namespace UnityEngine
                     o.Shape(out Vector3 olo, out Vector3 ohi, out float q);
                     float top = ohi.y + q, s = r + q;
                     if (Gap(lo.x, hi.x, olo.x, ohi.x) + Gap(lo.z, hi.z, olo.z, ohi.z) < s * s
-                        && bottom - move.y >= top - Eps && bottom <= top + Eps)
+                        && (bottom - move.y >= top - Eps || lo.y >= top) && bottom <= top + Eps)
                     {
                         grounded = true;
                         lift = System.MathF.Max(lift, top - bottom);
