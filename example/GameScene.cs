@@ -63,13 +63,27 @@ namespace Game.Example
         private static void Build()
         {
             Random.InitState(Seed);
-            Assets a = assets ??= MakeAssets();
+            assets ??= MakeAssets();
             var scene = new GameScene();
+            scene.BuildLevel(assets);
+            scene.BuildPlayer(assets);
+            scene.BuildUi(assets);
+            GameObject context = new GameObject("SceneContext");
+            scene.Context = context.AddComponent<SceneContext>();
+            scene.Context.Installers.Add(Add<GameInstaller>(context, ("playerSettings", assets.Player), ("waveSettings", assets.Waves),
+                ("rangedEnemySettings", assets.Ranged), ("mobileBossSettings", assets.Boss), ("projectilePrefab", assets.Projectile),
+                ("enemyProjectilePrefab", assets.EnemyProjectile), ("fallbackEnemyPrefab", assets.RangedEnemy),
+                ("groundLayers", (LayerMask)(1 << GroundLayer))));
+            Current = scene;
+        }
 
+        // The camera, and the ground under a NavMeshSurface that scatters obstacles away from the centre.
+        private void BuildLevel(Assets a)
+        {
             GameObject cam = new GameObject("Main Camera") { tag = "MainCamera" };
             cam.transform.position = new Vector3(0f, 16f, -10f);
             cam.transform.LookAt(new Vector3(0f, 1f, 0f));
-            scene.Camera = cam.AddComponent<Camera>();
+            Camera = cam.AddComponent<Camera>();
             cam.AddComponent<CameraFollow>();
 
             GameObject level = new GameObject("Level");
@@ -78,15 +92,18 @@ namespace Game.Example
             ground.layer = GroundLayer;
             ground.AddComponent<BoxCollider>().size = new Vector3(80f, 1f, 80f);
             var scatter = new List<PrefabSpawnData> { new PrefabSpawnData { prefab = a.Obstacle, count = 3 } };
-            scene.Spawner = Add<RandomPrefabSpawner>(Child(level, "Obstacles", new Vector3(-20f, 0f, 20f)),
+            Spawner = Add<RandomPrefabSpawner>(Child(level, "Obstacles", new Vector3(-20f, 0f, 20f)),
                 ("prefabsToSpawn", scatter), ("areaSize", new Vector2(12f, 12f)), ("minDistanceBetweenObjects", 3f),
                 ("collisionCheckLayers", (LayerMask)(1 << ObstacleLayer | 1 << PlayerLayer)), ("navMeshSurface", surface));
+        }
 
+        private void BuildPlayer(Assets a)
+        {
             GameObject player = new GameObject("Player") { tag = "Player", layer = PlayerLayer };
             player.transform.position = new Vector3(0f, 1f, 0f);
             player.AddComponent<CharacterController>();
             var animator = player.AddComponent<Animator>();
-            GameObject sprite = Child(player, "Sprite", Vector3.zero);
+            GameObject sprite = Child(player, "Sprite");
             var look = sprite.AddComponent<SpriteRenderer>();
             look.sprite = Blank("player");
             sprite.AddComponent<BillboardSprite>();
@@ -95,68 +112,74 @@ namespace Game.Example
             {
                 // A ring round the player, 1.2 from its centre (outside the capsule, at its height), fire in front.
                 GameObject point = Child(player, TypeNames[i] + " point", Quaternion.Euler(0f, i * 72f, 0f) * new Vector3(0f, 0f, 1.2f));
-                hands[i] = new ProjectilePlayerSettings { projectileTypeData = a.Types[i], projectileAnimator = point.AddComponent<Animator>(), firePoint = point.transform };
+                hands[i] = new ProjectilePlayerSettings
+                {
+                    projectileTypeData = a.Types[i], projectileAnimator = point.AddComponent<Animator>(), firePoint = point.transform
+                };
             }
-            scene.Player = player.AddComponent<PlayerController>();
+            Player = player.AddComponent<PlayerController>();
             player.AddComponent<PlayerMovement>();
             player.AddComponent<PlayerHealth>();
-            Add<PlayerShooting>(player, ("aimPoint", player.transform), ("fireProjectileData", a.Types[0]), ("lightningProjectileData", a.Types[1]),
-                ("poisonProjectileData", a.Types[2]), ("iceProjectileData", a.Types[3]), ("waterProjectileData", a.Types[4]), ("projectilePlayerSettings", hands));
+            Add<PlayerShooting>(player, ("aimPoint", player.transform), ("fireProjectileData", a.Types[0]),
+                ("lightningProjectileData", a.Types[1]), ("poisonProjectileData", a.Types[2]), ("iceProjectileData", a.Types[3]),
+                ("waterProjectileData", a.Types[4]), ("projectilePlayerSettings", hands));
             Add<MouseAiming>(player, ("aimTransform", player.transform));
             Add<PlayerAnimationController>(player, ("animator", animator), ("spriteRenderer", look));
+        }
 
+        private void BuildUi(Assets a)
+        {
             GameObject canvas = new GameObject("Canvas");
-            GameObject hud = Child(canvas, "HUD", Vector3.zero);
-            GameObject heartRow = Child(hud, "Hearts", Vector3.zero);
-            scene.Hearts = new Image[5];
+            GameObject hud = Child(canvas, "HUD");
+            GameObject heartRow = Child(hud, "Hearts");
+            Hearts = new Image[5];
             for (int i = 0; i < 5; i++)
             {
-                scene.Hearts[i] = Child(heartRow, "Heart " + (i + 1), new Vector3(40f * i, 0f, 0f)).AddComponent<Image>();
-                scene.Hearts[i].sprite = Blank("heart");
+                Hearts[i] = Child(heartRow, "Heart " + (i + 1), new Vector3(40f * i, 0f, 0f)).AddComponent<Image>();
+                Hearts[i].sprite = Blank("heart");
             }
-            var hearts = Add<HeartHealthDisplay>(heartRow, ("heartImagesArray", scene.Hearts));
-            scene.GameOverPanel = Child(hud, "GameOverPanel", Vector3.zero);
-            scene.GameOverPanel.AddComponent<Image>();
-            scene.GameOverPanel.SetActive(false);
+            var hearts = Add<HeartHealthDisplay>(heartRow, ("heartImagesArray", Hearts));
+            GameOverPanel = Child(hud, "GameOverPanel");
+            GameOverPanel.AddComponent<Image>();
+            GameOverPanel.SetActive(false);
             Add<GameHUD>(hud, ("heartHealthDisplay", hearts), ("scoreText", Text(hud, "Score")), ("waveText", Text(hud, "Wave")),
-                ("enemiesText", Text(hud, "Enemies")), ("gameOverPanel", scene.GameOverPanel), ("finalScoreText", Text(scene.GameOverPanel, "FinalScore")));
+                ("enemiesText", Text(hud, "Enemies")), ("gameOverPanel", GameOverPanel),
+                ("finalScoreText", Text(GameOverPanel, "FinalScore")));
 
-            GameObject bar = Child(canvas, "ProjectileBar", Vector3.zero);
-            scene.Bar = bar.transform;
+            GameObject bar = Child(canvas, "ProjectileBar");
+            Bar = bar.transform;
             Add<ProjectileSelectionUI>(bar, ("iconContainer", bar.transform));
 
-            GameObject crosshair = Child(canvas, "Crosshair", Vector3.zero);
-            scene.CrosshairImage = crosshair.AddComponent<Image>();
-            scene.Crosshair = Add<Crosshair>(crosshair, ("crosshairRect", scene.CrosshairImage.rectTransform), ("crosshairImage", scene.CrosshairImage));
+            GameObject crosshair = Child(canvas, "Crosshair");
+            CrosshairImage = crosshair.AddComponent<Image>();
+            Crosshair = Add<Crosshair>(crosshair, ("crosshairRect", CrosshairImage.rectTransform), ("crosshairImage", CrosshairImage));
 
-            GameObject victory = Child(canvas, "VictoryPanel", Vector3.zero);
-            scene.VictoryImage = Child(victory, "VictoryImage", Vector3.zero);
-            Add<VictoryPanel>(victory, ("victoryImage", scene.VictoryImage.AddComponent<Image>()), ("finalScoreText", Text(scene.VictoryImage, "VictoryText")),
-                ("restartButton", Child(scene.VictoryImage, "Restart", Vector3.zero).AddComponent<Button>()));
+            GameObject victory = Child(canvas, "VictoryPanel");
+            VictoryImage = Child(victory, "VictoryImage");
+            Add<VictoryPanel>(victory, ("victoryImage", VictoryImage.AddComponent<Image>()),
+                ("finalScoreText", Text(VictoryImage, "VictoryText")), ("restartButton", Child(VictoryImage, "Restart").AddComponent<Button>()));
 
-            scene.Comic = Child(canvas, "ComicPanel", Vector3.zero);
-            scene.ComicPage = Child(scene.Comic, "Page", Vector3.zero).AddComponent<Image>();
-            Add<ComicPanel>(scene.Comic, ("comicImages", a.Comic), ("displayImage", scene.ComicPage),
-                ("nextButton", Child(scene.Comic, "Next", Vector3.zero).AddComponent<Button>()));
-
-            GameObject context = new GameObject("SceneContext");
-            scene.Context = context.AddComponent<SceneContext>();
-            scene.Context.Installers.Add(Add<GameInstaller>(context, ("playerSettings", a.Player), ("waveSettings", a.Waves),
-                ("rangedEnemySettings", a.Ranged), ("mobileBossSettings", a.Boss), ("projectilePrefab", a.Projectile),
-                ("enemyProjectilePrefab", a.EnemyProjectile), ("fallbackEnemyPrefab", a.RangedEnemy), ("groundLayers", (LayerMask)(1 << GroundLayer))));
-            Current = scene;
+            Comic = Child(canvas, "ComicPanel");
+            ComicPage = Child(Comic, "Page").AddComponent<Image>();
+            Add<ComicPanel>(Comic, ("comicImages", a.Comic), ("displayImage", ComicPage),
+                ("nextButton", Child(Comic, "Next").AddComponent<Button>()));
         }
 
         private static Assets MakeAssets()
         {
             var a = new Assets();
             a.Player = Asset<PlayerSettings>("PlayerSettings", ("heartRegenerationInterval", 6f));
-            StatusEffectType[] effects = { StatusEffectType.Burn, StatusEffectType.None, StatusEffectType.Poison, StatusEffectType.Freeze, StatusEffectType.Wet };
+            StatusEffectType[] effects =
+            {
+                StatusEffectType.Burn, StatusEffectType.None, StatusEffectType.Poison, StatusEffectType.Freeze, StatusEffectType.Wet
+            };
             Color[] trails = { new Color(1f, 0.5f, 0f), Color.yellow, Color.green, new Color(0.6f, 0.9f, 1f), new Color(0f, 0.4f, 1f) };
             for (int i = 0; i < 5; i++)
             {
-                a.Types[i] = Asset<ProjectileTypeData>(TypeNames[i], ("projectileSprite", Blank(TypeNames[i])), ("uiIcon", Blank(TypeNames[i])),
-                    ("trailColor", trails[i]), ("baseDamage", i == 1 ? 3f : 1f), ("effectType", effects[i]), ("projectileSpeed", 6f));
+                // Lightning hits hardest; the others lean on their element. Slow enough to land on the ground.
+                a.Types[i] = Asset<ProjectileTypeData>(TypeNames[i], ("projectileSprite", Blank(TypeNames[i])),
+                    ("uiIcon", Blank(TypeNames[i])), ("trailColor", trails[i]), ("baseDamage", i == 1 ? 3f : 1f),
+                    ("effectType", effects[i]), ("projectileSpeed", 6f));
             }
             a.Ranged = Asset<RangedEnemySettings>("RangedEnemySettings", ("health", 3f), ("moveSpeed", 3f), ("fireRate", 0.3f),
                 ("projectileSpeed", 5f), ("spawnRadius", 9f), ("projectileSprite", Blank("enemy shot")));
@@ -176,22 +199,24 @@ namespace Game.Example
             trigger.radius = 0.4f;
             var solid = shot.AddComponent<SphereCollider>();
             solid.radius = 0.15f;
-            a.Projectile = Add<Projectile>(shot, ("spriteRenderer", Child(shot, "Sprite", Vector3.zero).AddComponent<SpriteRenderer>()),
-                ("trailRenderer", shot.AddComponent<TrailRenderer>()), ("visualEffectParent", Child(shot, "Effect", Vector3.zero).transform), ("physicsCollider", solid));
+            a.Projectile = Add<Projectile>(shot, ("spriteRenderer", Child(shot, "Sprite").AddComponent<SpriteRenderer>()),
+                ("trailRenderer", shot.AddComponent<TrailRenderer>()), ("visualEffectParent", Child(shot, "Effect").transform),
+                ("physicsCollider", solid));
 
             GameObject enemyShot = Prefab("EnemyProjectile", "EnemyProjectile", 0);
             enemyShot.AddComponent<Rigidbody>();
             enemyShot.AddComponent<SphereCollider>().radius = 0.25f;
-            a.EnemyProjectile = Add<EnemyProjectile>(enemyShot, ("spriteRenderer", Child(enemyShot, "Sprite", Vector3.zero).AddComponent<SpriteRenderer>()),
-                ("trailRenderer", enemyShot.AddComponent<TrailRenderer>()));
+            a.EnemyProjectile = Add<EnemyProjectile>(enemyShot,
+                ("spriteRenderer", Child(enemyShot, "Sprite").AddComponent<SpriteRenderer>()), ("trailRenderer", enemyShot.AddComponent<TrailRenderer>()));
 
             GameObject ranged = a.RangedEnemy = Enemy("RangedEnemy", 0.5f, a.Flash);
+            ranged.AddComponent<NavMeshAgent>();
             Add<RangedEnemyMovement>(ranged, ("_layerMask", (LayerMask)(1 << ObstacleLayer | 1 << PlayerLayer)));
             ranged.AddComponent<RangedEnemy>();
 
             GameObject boss = Enemy("MobileBoss", 0.8f, a.Flash);
             Add<MobileBossMovement>(boss, ("trailRenderer", boss.AddComponent<TrailRenderer>()),
-                ("teleportEffect", Child(boss, "TeleportEffect", Vector3.zero).AddComponent<ParticleSystem>()));
+                ("teleportEffect", Child(boss, "TeleportEffect").AddComponent<ParticleSystem>()));
             boss.AddComponent<MobileBoss>();
 
             a.Waves = Asset<WaveSettings>("WaveSettings", ("timeBetweenWaves", 2f), ("waves", new List<WaveData>
@@ -222,11 +247,7 @@ namespace Game.Example
         {
             GameObject enemy = Prefab(name, "Enemy", EnemyLayer);
             enemy.AddComponent<SphereCollider>().radius = radius;
-            if (name == "RangedEnemy")
-            {
-                enemy.AddComponent<NavMeshAgent>();
-            }
-            var look = Child(enemy, "Sprite", Vector3.zero).AddComponent<SpriteRenderer>();
+            var look = Child(enemy, "Sprite").AddComponent<SpriteRenderer>();
             look.sprite = Blank(name);
             look.materials = new[] { new Material { name = "sprite" } };
             enemy.AddComponent<EnemyHealth>();
@@ -251,7 +272,7 @@ namespace Game.Example
             return prefab;
         }
 
-        private static GameObject Child(GameObject parent, string name, Vector3 localPosition)
+        private static GameObject Child(GameObject parent, string name, Vector3 localPosition = default)
         {
             var child = new GameObject(name) { layer = parent.layer };
             child.transform.SetParent(parent.transform, false);
@@ -259,7 +280,7 @@ namespace Game.Example
             return child;
         }
 
-        private static TextMeshProUGUI Text(GameObject parent, string name) => Child(parent, name, Vector3.zero).AddComponent<TextMeshProUGUI>();
+        private static TextMeshProUGUI Text(GameObject parent, string name) => Child(parent, name).AddComponent<TextMeshProUGUI>();
 
         private static T Asset<T>(string name, params (string field, object value)[] fields) where T : ScriptableObject
         {

@@ -1,4 +1,4 @@
-// The example's host part: runs input scripts on the scene, as Unity's player, input devices and the scene's events would.
+// The example's host part: runs input scripts on the scene as Unity's player, input devices and the scene's events would.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Game.Enemies;
+using Game.Player;
 using Game.Systems;
 using Game.Systems.StatusEffects;
 using Game.UI;
@@ -25,7 +26,7 @@ namespace Game.Example
 
         private readonly TextWriter output;
 
-        /// <summary>Loads scene 0 and plays its first frame; the screen and the game's Debug lines (with the game time) go to output.</summary>
+        /// <summary>Loads scene 0 and plays its first frame; the screen and the game's log lines go to output.</summary>
         public ScriptRunner(TextWriter output)
         {
             this.output = output;
@@ -64,12 +65,11 @@ namespace Game.Example
                 case "wait" when w.Length == 2 && float.TryParse(w[1], out float seconds):
                     Frames((int)Math.Round(seconds * FramesPerSecond));
                     break;
-                case "move" when w.Length == 3:
-                    Vector2 move = Point(w);
+                case "move" when Point(w, out Vector2 move):
                     player.Movement.OnMove(Host.MakeContext(move, move != Vector2.zero, move == Vector2.zero));
                     break;
-                case "aim" when w.Length == 3:
-                    var mouse = Host.MakeContext(Point(w), true, false);
+                case "aim" when Point(w, out Vector2 cursor):
+                    var mouse = Host.MakeContext(cursor, true, false);
                     player.Aiming.OnMousePosition(mouse);
                     Scene.Crosshair.OnMousePosition(mouse);
                     break;
@@ -145,30 +145,29 @@ namespace Game.Example
             {
                 panels.Add("victory");
             }
-            s.Append($"panels: {(panels.Count == 0 ? "none" : string.Join(", ", panels))}; buttons: {string.Join(", ", All<Button>().Select(b => b.name))}\n");
+            string buttons = string.Join(", ", All<Button>().Select(b => b.name));
+            s.Append($"panels: {(panels.Count == 0 ? "none" : string.Join(", ", panels))}; buttons: {buttons}\n");
             foreach (TextMeshProUGUI text in All<TextMeshProUGUI>().Where(t => t.transform.parent.parent != g.Bar))
             {
                 s.Append($"text {text.name}: \"{text.text?.Replace("\n", " / ")}\"\n");
             }
-            string fading = string.Concat(g.Hearts.Where(h => h.gameObject.activeSelf && h.color.a < 1f).Select(h => $", {h.name} fading (alpha {h.color.a:0.00})"));
-            s.Append($"hearts shown: {g.Hearts.Count(h => h.gameObject.activeSelf)} of {g.Hearts.Length}{fading}\n");
+            var shown = g.Hearts.Where(h => h.gameObject.activeSelf).ToList();
+            string fading = string.Concat(shown.Where(h => h.color.a < 1f).Select(h => $", {h.name} fading (alpha {h.color.a:0.00})"));
+            s.Append($"hearts shown: {shown.Count} of {g.Hearts.Length}{fading}\n");
             s.Append($"selection: {string.Join(", ", g.Bar.GetComponentsInChildren<ProjectileIconUI>().Select(Icon))}\n");
             s.Append($"crosshair: at {(Vector2)g.Crosshair.transform.position}, {Name(g.CrosshairImage.color)}\n");
-            var health = g.Player.Health;
-            s.Append($"player: at {g.Player.Position}, hearts {health.CurrentHearts}/{health.MaxHearts}{(health.IsInvulnerable ? ", invulnerable" : "")}{(health.IsDead ? ", dead" : "")}\n");
+            s.Append(PlayerLine(g.Player));
             foreach (BaseEnemy enemy in All<BaseEnemy>())
             {
                 var life = enemy.GetComponent<HealthComponent>();
                 var effects = enemy.GetComponent<StatusEffectManager>();
-                var on = Enum.GetValues<StatusEffectType>().Where(e => effects != null && effects.HasEffect(e));
-                Vector3 p = enemy.transform.position;
-                s.Append($"enemy {enemy.EnemyType} at {p}, screen {ScreenPoint(new Vector3(p.x, 0f, p.z))}, health {life.CurrentHealth:0.#}/{life.MaxHealth:0.#}");
-                s.Append(on.Any() ? $", {string.Join(" ", on)}\n" : "\n");
+                string on = effects == null ? "" : string.Concat(Enum.GetValues<StatusEffectType>().Where(effects.HasEffect).Select(e => ", " + e));
+                s.Append($"enemy {enemy.EnemyType} at {At(enemy.transform)}, health {life.CurrentHealth:0.#}/{life.MaxHealth:0.#}{on}\n");
             }
             foreach (Projectile shot in All<Projectile>())
             {
-                bool down = shot.GetComponent<PickupableProjectile>().enabled;
-                s.Append($"projectile {shot.GetComponentsInChildren<SpriteRenderer>()[0].sprite?.name} {(down ? "on the ground" : "flying")} at {shot.transform.position}\n");
+                string state = shot.GetComponent<PickupableProjectile>().enabled ? "on the ground" : "flying";
+                s.Append($"projectile {shot.GetComponentsInChildren<SpriteRenderer>()[0].sprite?.name} {state} at {shot.transform.position}\n");
             }
             var enemyShots = All<EnemyProjectile>();
             if (enemyShots.Count > 0)
@@ -178,16 +177,34 @@ namespace Game.Example
             return s.ToString();
         }
 
+        // A world position and the screen pixel of the ground under it, where `aim` points at it.
+        private static string At(Transform t) => $"{t.position}, screen {ScreenPoint(new Vector3(t.position.x, 0f, t.position.z))}";
+
+        private static string PlayerLine(PlayerController player)
+        {
+            var health = player.Health;
+            var animator = player.GetComponent<Animator>();
+            string state = (health.IsInvulnerable ? ", invulnerable" : "") + (health.IsDead ? ", dead" : "");
+            string mirrored = player.transform.Find("Sprite").localScale.x < 0f ? ", sprite mirrored" : "";
+            return $"player: at {At(player.transform)}, hearts {health.CurrentHearts}/{health.MaxHearts}{state}, animation speed "
+                + $"{animator.GetFloat("Speed"):0.0} direction ({animator.GetFloat("DirectionX"):0.#}, {animator.GetFloat("DirectionY"):0.#}){mirrored}\n";
+        }
+
         private static string Icon(ProjectileIconUI icon)
         {
             Color c = icon.GetComponent<Image>().color;
             string state = c == Color.white ? "selected" : c == Color.gray ? "available" : "used";
-            return $"[{icon.transform.Find("KeyText").GetComponent<TextMeshProUGUI>().text}] {icon.transform.Find("Icon").GetComponent<Image>().sprite?.name} {state}";
+            string key = icon.transform.Find("KeyText").GetComponent<TextMeshProUGUI>().text;
+            return $"[{key}] {icon.transform.Find("Icon").GetComponent<Image>().sprite?.name} {state}";
         }
 
         private static string Name(Color c) => c == Color.white ? "white" : c == Color.red ? "red" : c.ToString();
 
-        private static Vector2 Point(string[] w) => new Vector2(float.Parse(w[1]), float.Parse(w[2]));
+        private static bool Point(string[] w, out Vector2 point)
+        {
+            point = default;
+            return w.Length == 3 && float.TryParse(w[1], out point.x) && float.TryParse(w[2], out point.y);
+        }
 
         private static void Frames(int count)
         {

@@ -200,6 +200,7 @@ namespace Game.Player
                 }
             }
             _selectedProjectile = null;
+            OnProjectileSelected?.Invoke(null);
         }
 
         public void ReturnProjectile(ProjectileTypeData projectileData)

@@ -137,6 +137,7 @@ namespace Game.Systems
             Time.timeScale = 1f;
             score = 0;
             enemiesKilled = 0;
+            wavesCompleted = 0;
             gameTime = 0f;
             SetState(GameState.Playing);
         }

@@ -25,8 +25,9 @@ namespace Game.Weapons
         
         private void OnTriggerEnter(Collider other)
         {
-            // Prevents a second collection while the return animation is still running.
-            if (_isBeingCollected) return;
+            // Prevents a second collection while the return animation is still running. Trigger
+            // messages reach disabled scripts too, so a shot in flight is not collected.
+            if (_isBeingCollected || !enabled) return;
             
             if (other.TryGetComponent<PlayerController>(out PlayerController player))
             {

@@ -10,7 +10,6 @@ using Game.Player;
 using Game.Systems;
 using Game.Systems.StatusEffects;
 using Game.Weapons;
-using Systems;
 using UnityEngine;
 using UnityEngine.AI;
 using Xunit;
@@ -126,7 +125,8 @@ namespace Game.Tests
                     .OrderBy(e => Flat(e.transform.position, Player.Position)).FirstOrDefault();
                 int key = enemy == null || Hearts < 3 && !Player.Health.IsInvulnerable ? 0
                     : new[] { 2, 1, 3, 4, 5 }.FirstOrDefault(k => Shooting.IsProjectileAvailable(Type(k)) && Faces(k, enemy.transform.position));
-                Projectile down = Shots.Where(s => s.GetComponent<PickupableProjectile>().enabled).OrderBy(s => Flat(s.transform.position, Player.Position)).FirstOrDefault();
+                Projectile down = Shots.Where(s => s.GetComponent<PickupableProjectile>().enabled)
+                    .OrderBy(s => Flat(s.transform.position, Player.Position)).FirstOrDefault();
                 if (key > 0)
                 {
                     aimedAt[enemy] = Time.time;
@@ -150,7 +150,8 @@ namespace Game.Tests
         private static bool Doomed(BaseEnemy enemy)
         {
             var effects = enemy.GetComponent<StatusEffectManager>();
-            return enemy.EnemyType == EnemyType.Ranged && effects != null && (effects.HasEffect(StatusEffectType.Burn) || effects.HasEffect(StatusEffectType.Poison));
+            return enemy.EnemyType == EnemyType.Ranged && effects != null
+                && (effects.HasEffect(StatusEffectType.Burn) || effects.HasEffect(StatusEffectType.Poison));
         }
 
         [Fact]
@@ -205,10 +206,12 @@ namespace Game.Tests
         public void J4_DigitKeysSelectAndTheBarShowsEachTypeWithItsKey()
         {
             Start();
-            Assert.Equal("selection: [1] fire selected, [2] lightning available, [3] poison available, [4] ice available, [5] water available", Line("selection"));
+            Assert.Equal("selection: [1] fire selected, [2] lightning available, [3] poison available, [4] ice available, "
+                + "[5] water available", Line("selection"));
             Run("key 3");
             Assert.Equal(Type(3), Shooting.GetSelectedProjectile());
-            Assert.Equal("selection: [1] fire available, [2] lightning available, [3] poison selected, [4] ice available, [5] water available", Line("selection"));
+            Assert.Equal("selection: [1] fire available, [2] lightning available, [3] poison selected, [4] ice available, "
+                + "[5] water available", Line("selection"));
         }
 
         [Fact]
@@ -236,16 +239,18 @@ namespace Game.Tests
         {
             Start();
             Run("wait 2");
-            BaseEnemy burnt = Enemies[0], poisoned = Enemies[1];
+            BaseEnemy poisoned = Enemies[0], burnt = Enemies[1];
+            Assert.True(Hit(3, poisoned));
+            Assert.True(poisoned.GetComponent<StatusEffectManager>().HasEffect(StatusEffectType.Poison));
+            float struck = Time.time + 4f;
             Assert.True(Hit(1, burnt));
             Assert.Equal(2f, burnt.GetComponent<HealthComponent>().CurrentHealth);
             Assert.True(burnt.GetComponent<StatusEffectManager>().HasEffect(StatusEffectType.Burn));
             Assert.Equal("hit flash", burnt.GetComponentsInChildren<SpriteRenderer>()[0].materials[0].name);
             Assert.True(Until(() => !burnt.gameObject.activeSelf, 1.1f));
-            Assert.True(Hit(3, poisoned));
-            Run("wait 3.5");
+            Assert.True(Until(() => Time.time > struck - 0.1f, 4));
             Assert.Equal(2f, poisoned.GetComponent<HealthComponent>().CurrentHealth);
-            Assert.True(Until(() => !poisoned.gameObject.activeSelf, 0.6f));
+            Assert.True(Until(() => !poisoned.gameObject.activeSelf, 0.2f));
             Assert.True(Until(() => Enemies.Count == 3, 6));
             BaseEnemy frozen = Enemies[0];
             Assert.True(Hit(4, frozen));
@@ -255,7 +260,7 @@ namespace Game.Tests
             Assert.True(Hit(5, frozen, () => Assert.Equal(still, frozen.transform.position)));
             Assert.True(frozen.GetComponent<NavMeshAgent>().isStopped);
             Assert.False(frozen.gameObject.activeSelf);
-            Assert.Equal(60, Manager.Score);
+            Assert.Equal((60, false), (Manager.Score, Player.Health.IsDead));
         }
 
         [Fact]
@@ -310,34 +315,49 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J10_J11_WavesSpawnRangedEnemiesThatShootAndReturnToThePool()
+        public void J10_EachWaveSpawnsRoundThePlayerAndTheNextFollowsItsKills()
         {
             Start();
-            Assert.Equal(9f, Flat(Enemies[0].transform.position, Player.Position), 2);
+            Assert.Equal(9f, Flat(Assert.Single(Enemies).transform.position, Player.Position), 2);
             Assert.Equal("text Enemies: \"Enemies: 2\"", Line("text Enemies"));
-            Assert.True(Until(() => ScriptRunner.All<EnemyProjectile>().Any(), 10));
-            Assert.All(Enemies, e => Assert.InRange(Flat(e.transform.position, Player.Position), 4.9f, 5.1f));
-            List<BaseEnemy> first = Enemies;
-            Assert.True(Fight(() => Enemies.Count == 0, 20));
-            Assert.Equal(40, Manager.Score);
-            Assert.True(first.All(e => e != null && !e.gameObject.activeSelf));
-            Assert.Equal("text Wave: \"Wave: 1\"", Line("text Wave"));
-            Run("wait 2.1");
-            Assert.Equal("text Wave: \"Wave: 2\"", Line("text Wave"));
-            Assert.Equal("text Enemies: \"Enemies: 3\"", Line("text Enemies"));
             Run("wait 1.1");
             Assert.Equal(2, Enemies.Count);
-            Assert.Contains(first[0], Enemies);
+            Assert.True(Fight(() => Enemies.Count == 0, 20));
+            Assert.Equal("text Score: \"Score: 40\"", Line("text Score"));
+            Assert.Equal("text Enemies: \"Enemies: 0\"", Line("text Enemies"));
+            Run("wait 1.9");
+            Assert.Equal("text Wave: \"Wave: 1\"", Line("text Wave"));
+            Run("wait 0.2");
+            Assert.Equal("text Wave: \"Wave: 2\"", Line("text Wave"));
+            Assert.Equal("text Enemies: \"Enemies: 3\"", Line("text Enemies"));
         }
 
         [Fact]
-        public void J12_J13_TheBossMovesAndFiresAndClearingItWins()
+        public void J11_ARangedEnemyStopsInRangeShootsAndGoesBackToThePool()
+        {
+            Start();
+            BaseEnemy enemy = Enemies[0];
+            Assert.True(Until(() => ScriptRunner.All<EnemyProjectile>().Any(), 10));
+            Assert.InRange(Flat(enemy.transform.position, Player.Position), 4.9f, 5.1f);
+            Transform shot = ScriptRunner.All<EnemyProjectile>()[0].transform;
+            float far = Vector3.Distance(shot.position, Player.Position);
+            Run("wait 0.1");
+            Assert.InRange(far - Vector3.Distance(shot.position, Player.Position), 0.45f, 0.55f);
+            Assert.True(Hit(2, enemy));
+            Assert.Equal((false, 20), (enemy.gameObject.activeSelf, Manager.Score));
+            Assert.True(Fight(() => Manager.Score == 40, 20));
+            Assert.True(Until(() => enemy.gameObject.activeSelf, 2.5f));
+            Assert.Equal(3f, enemy.GetComponent<HealthComponent>().CurrentHealth);
+        }
+
+        [Fact]
+        public void J12_TheBossDashesOrTeleportsFiresItsPatternsAndScores()
         {
             Start();
             Assert.True(Fight(() => Enemies.Any(e => e.EnemyType == EnemyType.Boss), 90));
             BaseEnemy boss = Enemies.Single();
             Assert.Equal(6f, boss.GetComponent<HealthComponent>().CurrentHealth);
-            var seen = new List<Vector3>();
+            var seen = new HashSet<Vector3>();
             int shots = 0;
             for (int i = 0; i < 40; i++)
             {
@@ -345,15 +365,22 @@ namespace Game.Tests
                 seen.Add(boss.transform.position);
                 shots = Math.Max(shots, ScriptRunner.All<EnemyProjectile>().Count);
             }
-            Assert.True(seen.Distinct().Count() > 2 && shots >= 3);
+            Assert.True(seen.Count > 2 && shots >= 3);
             int score = Manager.Score;
-            Assert.True(Fight(() => Manager.CurrentState == GameState.Victory, 60));
+            Assert.True(Fight(() => !boss.gameObject.activeSelf, 60));
             Assert.Equal(score + 100, Manager.Score);
-            Assert.StartsWith("panels: victory", Line("panels"));
+        }
+
+        [Fact]
+        public void J13_ClearingTheLastWaveShowsVictoryAndRestartReloads()
+        {
+            Start();
+            Assert.True(Fight(() => Manager.CurrentState == GameState.Victory, 120));
+            Assert.StartsWith("panels: victory; buttons: Restart", Line("panels"));
             Assert.Equal($"text VictoryText: \"Victory! /  / Final Score: {Manager.Score}\"", Line("text VictoryText"));
             Run("click Restart\nwait 0.1");
             Assert.StartsWith("panels: comic (comic page 1)", Line("panels"));
-            Assert.Equal("text Wave: \"Wave: 1\"", Line("text Wave"));
+            Assert.Equal("text Score: \"Score: 0\"", Line("text Score"));
         }
 
         [Fact]
@@ -469,7 +496,8 @@ namespace Game.Tests
         public void Rules_ATypeWithoutPlayerSettingsDoesNotFire()
         {
             Start();
-            Host.SetField(Shooting, "projectilePlayerSettings", Enumerable.Range(1, 4).Select(k => Shooting.GetProjectilePlayerSettings(Type(k))).ToArray());
+            var four = Enumerable.Range(1, 4).Select(k => Shooting.GetProjectilePlayerSettings(Type(k))).ToArray();
+            Host.SetField(Shooting, "projectilePlayerSettings", four);
             Run("key 5");
             Aim(new Vector3(-10f, 0f, 3f));
             Run("fire");

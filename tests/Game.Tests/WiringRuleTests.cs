@@ -250,7 +250,9 @@ namespace Game.Tests
             Assert.Equal(1, health.CurrentHearts);
             Frames(1, null, null);
             Assert.Equal(2, health.CurrentHearts);
-            Frames(8, null, null);
+            Frames(7, null, null);
+            Assert.Equal(2, health.CurrentHearts);
+            Frames(1, null, null);
             Assert.Equal(3, health.CurrentHearts);
             Frames(16, null, null);
             Assert.Equal(3, health.CurrentHearts);
