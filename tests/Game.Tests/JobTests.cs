@@ -482,6 +482,7 @@ namespace Game.Tests
                 Run("wait 0.2");
             }
             Assert.Null(Shooting.GetSelectedProjectile());
+            Assert.DoesNotContain("selected", Line("selection"));
             int hearts = Hearts;
             Run("wait 0.5\nfire");
             Assert.Equal((5, hearts), (Shots.Count, Hearts));
@@ -490,6 +491,17 @@ namespace Game.Tests
             Assert.Equal(Type(2), Shooting.GetSelectedProjectile());
             Collect(1);
             Assert.Equal(Type(2), Shooting.GetSelectedProjectile());
+        }
+
+        [Fact]
+        public void Rules_AShotCrossingThePlayerInFlightIsNotPickedUp()
+        {
+            Start();
+            Run("key 3");
+            Aim(Player.Position - Shooting.GetFirePoint(Type(3)).localPosition * 5f);
+            Run("fire\nwait 1");
+            Assert.Equal(4, Hearts);
+            Assert.False(Shooting.IsProjectileAvailable(Type(3)));
         }
 
         [Fact]
