@@ -9,9 +9,11 @@ using Game.Example;
 using Game.Player;
 using Game.Systems;
 using Game.Systems.StatusEffects;
+using Game.UI;
 using Game.Weapons;
 using UnityEngine;
 using UnityEngine.AI;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -297,6 +299,20 @@ namespace Game.Tests
             Run("move 1 0\nwait 6.5");
             Assert.Equal(5, Hearts);
             Assert.Equal("hearts shown: 5 of 5", Line("hearts shown"));
+        }
+
+        [Fact]
+        public void J8_WithoutAHeartDisplayTheHealthBarFollowsTheHearts()
+        {
+            Start();
+            var bar = new GameObject("Health Bar");
+            var slider = bar.AddComponent<Slider>();
+            var hud = ScriptRunner.All<GameHUD>()[0];
+            Host.SetField(hud, "heartHealthDisplay", null);
+            Host.SetField(hud, "healthBar", bar.AddComponent<HealthBar>());
+            Player.Health.TakeDamage(1);
+            Run("wait 2");
+            Assert.Equal(0.8f, slider.value, 1);
         }
 
         [Fact]
