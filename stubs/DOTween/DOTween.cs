@@ -50,18 +50,15 @@ namespace DG.Tweening
             });
         }
 
-        internal static int Kill(object target)
+        internal static void Kill(object target)
         {
-            int n = 0;
             foreach (Tween t in tweens)
             {
-                if (t.alive && t.target == target)
+                if (t.target == target)
                 {
                     t.alive = false;
-                    n++;
                 }
             }
-            return n;
         }
 
         internal static void Update()

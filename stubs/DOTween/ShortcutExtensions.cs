@@ -74,8 +74,8 @@ namespace DG.Tweening
             });
         }
 
-        public static int DOKill(this Component target) => DOTween.Kill(target);
+        public static void DOKill(this Component target) => DOTween.Kill(target);
 
-        public static int DOKill(this Material target) => DOTween.Kill(target);
+        public static void DOKill(this Material target) => DOTween.Kill(target);
     }
 }

@@ -27,15 +27,11 @@ namespace UnityEngine
 
         public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
 
-        // A trigger stays set until reset (there is no state machine to consume it).
+        // A trigger stays set (there is no state machine to consume it).
         public void SetTrigger(int id) => SetBool(id, true);
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 
-        public void ResetTrigger(string name) => SetBool(name, false);
-
         public float GetFloat(string name) => _values.GetValueOrDefault(StringToHash(name));
-
-        public bool GetBool(string name) => GetFloat(name) != 0f;
     }
 }

@@ -8,7 +8,7 @@ namespace UnityEngine
     {
         private const float Near = 0.3f;
 
-        public float fieldOfView { get; set; } = 60f;
+        public float fieldOfView { get; } = 60f;
 
         public static Camera main
         {

@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public override string name { get => go.name; set => go.name = value; }
 
-        public string tag { get => go.tag; set => go.tag = value; }
-
         public bool CompareTag(string tag) => go.tag == tag;
 
         public T GetComponent<T>() => go.GetComponent<T>();
@@ -73,22 +71,19 @@ namespace UnityEngine
     /// <summary>Base of game scripts: gets the engine's messages by name, runs coroutines and Invokes.</summary>
     public class MonoBehaviour : Behaviour
     {
-        public Coroutine StartCoroutine(IEnumerator routine)
+        public void StartCoroutine(IEnumerator routine)
         {
             if (!go.activeInHierarchy)
             {
                 Debug.LogError($"Coroutine couldn't be started because the game object '{name}' is inactive!");
-                return null;
+                return;
             }
             var c = new Coroutine { owner = this, routine = routine };
             if (c.Run())
             {
                 Engine.coroutines.Add(c);
             }
-            return c;
         }
-
-        public void StopAllCoroutines() => Engine.Stop(this);
 
         public void Invoke(string methodName, float time) => Engine.invokes.Add((this, methodName, Time.time + time));
     }

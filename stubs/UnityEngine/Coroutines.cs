@@ -1,16 +1,11 @@
-// Stand-in for Unity's coroutine types: YieldInstruction, WaitForSeconds and Coroutine.
+// Stand-in for Unity's coroutine types: WaitForSeconds and Coroutine.
 using System;
 using System.Collections;
 
 namespace UnityEngine
 {
-    /// <summary>Base of what a coroutine can yield.</summary>
-    public class YieldInstruction
-    {
-    }
-
     /// <summary>Suspends a coroutine for the given seconds of scaled time.</summary>
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -21,7 +16,7 @@ namespace UnityEngine
     }
 
     /// <summary>A running coroutine: resumed each frame after Update, until it ends or its object goes.</summary>
-    public sealed class Coroutine : YieldInstruction
+    internal sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;

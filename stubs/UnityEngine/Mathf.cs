@@ -1,4 +1,4 @@
-// Stand-in for Unity's Mathf: the float helpers the game calls, with Unity's semantics.
+// Stand-in for Unity's Mathf: the float helpers the game and the stand-ins call, with Unity's semantics.
 using System;
 
 namespace UnityEngine
@@ -6,11 +6,7 @@ namespace UnityEngine
     /// <summary>Float maths helpers as in Unity (angles in degrees where Unity uses degrees).</summary>
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
-        public const float Infinity = float.PositiveInfinity;
-        public const float Epsilon = float.Epsilon;
+        public const float Deg2Rad = (float)Math.PI / 180f;
 
         public static float Sin(float f) => (float)Math.Sin(f);
         public static float Cos(float f) => (float)Math.Cos(f);
@@ -29,7 +25,7 @@ namespace UnityEngine
         /// <summary>Unity's tolerant float comparison.</summary>
         public static bool Approximately(float a, float b)
         {
-            return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), Epsilon * 8f);
+            return Abs(b - a) < Max(1e-6f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
         }
     }
 }

@@ -15,11 +15,10 @@ namespace UnityEngine.AI
         private Vector3 _destination;
         private bool _hasDestination;
 
-        public bool SetDestination(Vector3 target)
+        public void SetDestination(Vector3 target)
         {
             _destination = target;
             _hasDestination = true;
-            return true;
         }
 
         // Walks at speed, halting at stoppingDistance; faces the walk when updateRotation.

@@ -19,15 +19,11 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static implicit operator bool(Object o) => Alive(o);
-
         private static bool Alive(Object o) => o is not null && !o.destroyed;
 
         public override bool Equals(object other) => base.Equals(other);
 
         public override int GetHashCode() => base.GetHashCode();
-
-        public override string ToString() => $"{name} ({GetType().FullName})";
 
         public static T Instantiate<T>(T original) where T : Object => Copy(original, null, null);
 

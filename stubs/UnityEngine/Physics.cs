@@ -4,11 +4,10 @@ using UnityEngine.AI;
 
 namespace UnityEngine
 {
-    /// <summary>What a raycast hit: the point, its distance, the collider and its transform.</summary>
+    /// <summary>What a raycast hit: the point, the collider and its transform.</summary>
     public struct RaycastHit
     {
         public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
         public Collider collider { get; internal set; }
 
         // As Unity: the transform of the collider's Rigidbody, else the collider's own.
@@ -32,7 +31,7 @@ namespace UnityEngine
         private const float Eps = 1e-3f;
         private static HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
 
-        public static Vector3 gravity { get; set; } = new Vector3(0f, -9.81f, 0f);
+        public static Vector3 gravity { get; } = new Vector3(0f, -9.81f, 0f);
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -53,7 +52,7 @@ namespace UnityEngine
                 if (!Touch(c, origin, origin, 0f) && Cast(c, origin, d, out float t) && t <= maxDistance)
                 {
                     maxDistance = t;
-                    hitInfo = new RaycastHit { point = origin + d * t, distance = t, collider = c };
+                    hitInfo = new RaycastHit { point = origin + d * t, collider = c };
                 }
             }
             return hitInfo.collider != null;

@@ -10,8 +10,8 @@ namespace UnityEngine
             distance = -Vector3.Dot(normal, inPoint);
         }
 
-        public Vector3 normal { get; set; }
-        public float distance { get; set; }
+        public Vector3 normal { get; }
+        public float distance { get; }
 
         /// <summary>Distance along the ray to the plane; false when parallel or behind the origin.</summary>
         public bool Raycast(Ray ray, out float enter)

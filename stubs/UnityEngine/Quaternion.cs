@@ -1,6 +1,5 @@
 // Stand-in for Unity's Quaternion: rotations (left-handed, Y up, degrees; Euler applies Z, then X, then Y).
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -28,8 +27,6 @@ namespace UnityEngine
             return Axis(y, 0, 1, 0) * Axis(x, 1, 0, 0) * Axis(z, 0, 0, 1);
         }
 
-        public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
         private static Quaternion Axis(float degrees, float ax, float ay, float az)
         {
             float h = degrees * Mathf.Deg2Rad * 0.5f;
@@ -37,22 +34,19 @@ namespace UnityEngine
             return new Quaternion(ax * s, ay * s, az * s, Mathf.Cos(h));
         }
 
-        public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-        /// <summary>Rotation whose forward (+Z) is forward and whose up is as close to up as possible.</summary>
-        public static Quaternion LookRotation(Vector3 forward, Vector3 up)
+        /// <summary>Rotation whose forward (+Z) is forward and whose up is as close to the world up as possible.</summary>
+        public static Quaternion LookRotation(Vector3 forward)
         {
             Vector3 f = forward.normalized;
             if (f == Vector3.zero)
             {
                 return identity;
             }
-            Vector3 r = Vector3.Cross(up, f).normalized;
+            Vector3 r = Vector3.Cross(Vector3.up, f).normalized;
             if (r == Vector3.zero)
             {
-                // Forward parallel to up: take the world right (or forward) made orthogonal to forward.
-                Vector3 basis = Mathf.Abs(f.x) < 0.9f ? Vector3.right : Vector3.forward;
-                r = (basis - f * Vector3.Dot(basis, f)).normalized;
+                // Forward (nearly) straight up or down: take the world right made orthogonal to forward.
+                r = (Vector3.right - f * Vector3.Dot(Vector3.right, f)).normalized;
             }
             Vector3 u = Vector3.Cross(f, r);
             float trace = r.x + u.y + f.z;
@@ -130,13 +124,8 @@ namespace UnityEngine
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {
             Vector3 u = new Vector3(q.x, q.y, q.z);
-            Vector3 t = 2f * Vector3.Cross(u, v);
-            return v + q.w * t + Vector3.Cross(u, t);
-        }
-
-        public override string ToString()
-        {
-            return string.Format(CultureInfo.InvariantCulture, "({0:F5}, {1:F5}, {2:F5}, {3:F5})", x, y, z, w);
+            Vector3 t = Vector3.Cross(u, v) * 2f;
+            return v + t * q.w + Vector3.Cross(u, t);
         }
     }
 }

@@ -49,10 +49,9 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A material asset with a main color.</summary>
+    /// <summary>A material asset.</summary>
     public class Material : Object
     {
-        public Color color { get; set; } = Color.white;
     }
 
     /// <summary>A sprite asset.</summary>

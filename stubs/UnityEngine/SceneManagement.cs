@@ -1,6 +1,4 @@
 // Stand-in for Unity's SceneManagement: the active scene and loading by build index (at the end of the frame).
-using System.Linq;
-
 namespace UnityEngine.SceneManagement
 {
     /// <summary>The loaded scene.</summary>

@@ -6,7 +6,6 @@ namespace TMPro
     /// <summary>How text sits in its rectangle (values as TextMeshPro's).</summary>
     public enum TextAlignmentOptions
     {
-        TopLeft = 257,
         Center = 514
     }
 
@@ -17,6 +16,6 @@ namespace TMPro
 
         public float fontSize { get; set; } = 36f;
 
-        public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
+        public TextAlignmentOptions alignment { get; set; }
     }
 }

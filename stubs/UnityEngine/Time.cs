@@ -12,8 +12,6 @@ namespace UnityEngine
 
         public static float time { get; private set; }
 
-        public static float unscaledTime { get; private set; }
-
         public static float timeScale { get; set; } = 1f;
 
         internal static void Advance(float unscaledDelta)
@@ -22,7 +20,6 @@ namespace UnityEngine
             unscaledDeltaTime = unscaledDelta;
             deltaTime = unscaledDelta * timeScale;
             time += deltaTime;
-            unscaledTime += unscaledDelta;
         }
     }
 }

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Which frame Rotate works in.</summary>
+    /// <summary>Which frame Rotate works in: the game only rotates in its own.</summary>
     public enum Space
     {
-        World,
         Self
     }
 
@@ -20,11 +19,9 @@ namespace UnityEngine
 
         public Vector3 localPosition { get => lp; set => lp = value; }
 
-        public Quaternion localRotation { get => lr; set => lr = value; }
-
         public Vector3 localScale { get => ls; set => ls = value; }
 
-        public Transform parent { get => p; set => SetParent(value); }
+        public Transform parent => p;
 
         public Vector3 position
         {
@@ -39,10 +36,6 @@ namespace UnityEngine
         }
 
         public Vector3 forward => rotation * Vector3.forward;
-
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
 
         public int childCount => kids.Count;
 
@@ -59,18 +52,8 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo = Space.Self)
-        {
-            Quaternion q = Quaternion.Euler(xAngle, yAngle, zAngle);
-            if (relativeTo == Space.Self)
-            {
-                lr = lr * q;
-            }
-            else
-            {
-                rotation = q * rotation;
-            }
-        }
+        // About the local axes (Space.Self).
+        public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo) => lr *= Quaternion.Euler(xAngle, yAngle, zAngle);
 
         public void SetParent(Transform parent) => SetParent(parent, true);
 

@@ -20,7 +20,7 @@ namespace Zenject
     /// <summary>A scene object that adds bindings to the scene's container.</summary>
     public abstract class MonoInstaller : MonoBehaviour
     {
-        [Inject] protected internal DiContainer Container;
+        protected internal DiContainer Container;
 
         public abstract void InstallBindings();
     }

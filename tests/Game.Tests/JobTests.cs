@@ -229,7 +229,7 @@ namespace Game.Tests
             Assert.True(velocity.z > 5.9f && Mathf.Abs(velocity.x) < 0.01f && velocity.y == 0f);
             Assert.StartsWith("selection: [1] fire used, [2] lightning selected", Line("selection"));
             Assert.NotEqual(Color.white, game.Scene.CrosshairImage.color);
-            Assert.True(Player.GetComponent<Animator>().GetBool("IsAttacking"));
+            Assert.Equal(1f, Player.GetComponent<Animator>().GetFloat("IsAttacking"));
             Run("fire");
             Assert.Single(Shots);
             Run("wait 0.2\nfire");
@@ -278,7 +278,7 @@ namespace Game.Tests
             Assert.True(hearts < 5);
             Assert.Equal(hearts + 1, Hearts);
             Assert.True(Shooting.IsProjectileAvailable(Type(1)));
-            Assert.True(Shooting.GetFirePoint(Type(1)).GetComponent<Animator>().GetBool("IsActive"));
+            Assert.Equal(1f, Shooting.GetFirePoint(Type(1)).GetComponent<Animator>().GetFloat("IsActive"));
             Vector3 hand = Shooting.GetFirePoint(Type(1)).position;
             float far = Vector3.Distance(shot.transform.position, hand);
             Run("wait 0.4");
@@ -442,14 +442,14 @@ namespace Game.Tests
             Assert.True(Vector3.Dot(sprite.forward, toCamera) > 0.99f);
             Assert.Equal(1, Enumerable.Range(0, 3).Count(i => obstacle.GetChild(i).gameObject.activeSelf));
             Assert.Contains("Activated object: Variant", log.ToString());
-            Quaternion spin = obstacle.Find("Spinner").localRotation;
+            Quaternion spin = obstacle.Find("Spinner").rotation;
             var speeds = new HashSet<float>();
             for (int i = 0; i < 30; i++)
             {
                 Run("wait 0.1");
                 speeds.Add(obstacle.GetComponent<Animator>().speed);
             }
-            Assert.NotEqual(spin, obstacle.Find("Spinner").localRotation);
+            Assert.NotEqual(spin, obstacle.Find("Spinner").rotation);
             Assert.Equal(new HashSet<float> { 0f, 1f }, speeds);
         }
 

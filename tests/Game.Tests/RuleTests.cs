@@ -252,7 +252,7 @@ namespace Game.Tests
     /// <summary>The boss's targeted burst fan and spiral directions.</summary>
     public class BossPatternRuleTests : RuleTestBase
     {
-        private static float Yaw(Vector3 d) => System.MathF.Atan2(d.x, d.z) * Mathf.Rad2Deg;
+        private static float Yaw(Vector3 d) => System.MathF.Atan2(d.x, d.z) * 180f / System.MathF.PI;
 
         [Fact]
         public void TargetedBurstFansEvenlyAcrossTwiceTheSpreadAroundTheFlatAim()
