@@ -96,6 +96,12 @@ namespace Game.UI
 
                 if (i < _currentHearts)
                 {
+                    // A heart regained during its loss animation ends it first (hidden, reset).
+                    if (_activeAnimations.TryGetValue(_heartImages[i], out Sequence runningLoss))
+                    {
+                        runningLoss.Kill(true);
+                    }
+
                     // Show filled heart (white)
                     if (!_heartImages[i].gameObject.activeSelf)
                     {

@@ -119,6 +119,17 @@ namespace Game.Tests
             AssertShown(hearts, true, true, true, true, true);
             Assert.True(hearts[4].color == Color.white);
             Assert.True(hearts[4].rectTransform.anchoredPosition == anchor);
+
+            // Regained while its loss is still shaking and fading: shown, white and in place for good.
+            display.SetHealth(4, 5);
+            Frames(9);
+            display.SetHealth(5, 5);
+            Assert.True(hearts[4].color == Color.white);
+            Assert.True(hearts[4].rectTransform.anchoredPosition == anchor);
+            Frames(30);
+            AssertShown(hearts, true, true, true, true, true);
+            Assert.True(hearts[4].color == Color.white);
+            Assert.True(hearts[4].rectTransform.anchoredPosition == anchor);
         }
 
         [Fact]
