@@ -40,12 +40,14 @@ namespace Game.Enemies
         }
 
         /// <summary>
-        /// Runs after injection, and on a prefab this is after Awake, so the agent is already
-        /// cached.
+        /// Runs after injection, which the container can do before Awake, so the agent is looked
+        /// up here as well.
         /// </summary>
         [Inject]
         public void PostInject()
         {
+            _navAgent = GetComponent<UnityEngine.AI.NavMeshAgent>();
+
             // Apply settings to NavMeshAgent
             if (_navAgent != null)
             {

@@ -35,9 +35,8 @@ namespace Game.Player
             if (mouseWorldPosition.GetWorldPosition(mousePosition, out Vector3 worldPosition))
             {
                 AimPosition = worldPosition;
-                aimDirection = (worldPosition - aimTransform.position).normalized;
-                // Y is zeroed after normalizing, so the direction can be shorter than one when the
-                // cursor is above or below the aim transform.
+                aimDirection = worldPosition - aimTransform.position;
+                // Y is zeroed before normalizing, so the flat direction has unit length.
                 aimDirection.y = 0;
                 
                 // Falls back when the cursor sits almost on the aim transform. The threshold 0.01
@@ -46,6 +45,7 @@ namespace Game.Player
                 {
                     aimDirection = transform.forward;
                 }
+                aimDirection = aimDirection.normalized;
             }
             else
             {

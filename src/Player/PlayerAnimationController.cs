@@ -58,9 +58,8 @@ namespace Game.Player
                 // Uses velocity x and z as the 2D direction, since movement is on the XZ plane.
                 Vector2 direction = new Vector2(velocity.x, velocity.z).normalized;
                 UpdateMovementDirection(direction);
-                // Remembers the raw normalized direction, so idle frames write diagonal values
-                // such as (0.7, 0.7) even though moving frames snap to axes.
-                lastMovementDirection = direction;
+                // Remembers the snapped values just written, so idle frames keep the moving pose.
+                lastMovementDirection = new Vector2(animator.GetFloat(DirectionXHash), animator.GetFloat(DirectionYHash));
             }
             else
             {

@@ -113,7 +113,8 @@ namespace Game.Systems
                 }
 
                 // Устанавливаем hit материал для всех материалов рендерера
-                var materials = renderer.materials;
+                // A new array of the saved length, as reading renderer.materials makes copies.
+                var materials = new Material[_originalMaterials[renderer].Length];
                 for (int i = 0; i < materials.Length; i++)
                 {
                     materials[i] = hitMaterial;

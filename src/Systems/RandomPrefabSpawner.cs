@@ -186,6 +186,8 @@ namespace Systems
                 // DestroyImmediate is used.
                 if (Application.isPlaying)
                 {
+                    // Deactivated at once, so the bake below leaves it out before it is destroyed.
+                    transform.GetChild(i).gameObject.SetActive(false);
                     Destroy(transform.GetChild(i).gameObject);
                 }
                 else
@@ -195,8 +197,6 @@ namespace Systems
             }
             
             spawnedPositions.Clear();
-            // Uses Destroy while playing, which waits until the end of the frame, so this bake can
-            // still include the objects just removed.
             RebakeNavMesh();
         }
 

@@ -143,7 +143,12 @@ namespace Game.UI
         {
             if (max != maxHearts)
             {
-                // Reinitialization shows every heart again and resets the count to full.
+                // Reinitialization shows every heart again and resets the count to full, so running
+                // loss animations end first (hidden, reset) instead of hiding a heart afterwards.
+                foreach (Sequence runningLoss in new List<Sequence>(_activeAnimations.Values))
+                {
+                    runningLoss.Kill(true);
+                }
                 maxHearts = max;
                 InitializeHearts();
             }
@@ -159,10 +164,13 @@ namespace Game.UI
                 return;
 
             // Если для этого изображения уже есть активная анимация - останавливаем её
+            // Completed, so the shake's offset is gone before the position is stored; the heart
+            // is then shown again for its new animation.
             if (_activeAnimations.TryGetValue(heartImage, out Sequence existingSequence))
             {
-                existingSequence.Kill(false);
+                existingSequence.Kill(true);
                 _activeAnimations.Remove(heartImage);
+                heartImage.gameObject.SetActive(true);
             }
 
             // Store original position

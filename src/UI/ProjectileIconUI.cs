@@ -64,7 +64,7 @@ namespace Game.UI
             if (iconChild == null)
             {
                 GameObject icon = new GameObject("Icon");
-                icon.transform.SetParent(transform);
+                icon.transform.SetParent(transform, false);
                 _iconImage = icon.AddComponent<Image>();
 
                 // Установить анкеры для центрирования
@@ -86,7 +86,7 @@ namespace Game.UI
             if (keyChild == null)
             {
                 GameObject keyTextObj = new GameObject("KeyText");
-                keyTextObj.transform.SetParent(transform);
+                keyTextObj.transform.SetParent(transform, false);
                 _keyText = keyTextObj.AddComponent<TextMeshProUGUI>();
 
                 // Позиционер в левом нижнем углу

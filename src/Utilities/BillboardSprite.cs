@@ -23,8 +23,7 @@ namespace Game.Utilities
                 cameraTransform = mainCamera.transform;
             }
 
-            // Without a main camera the direction stays zero and LateUpdate keeps looking along
-            // that zero vector.
+            // Without a main camera the direction stays zero and LateUpdate keeps the rotation.
             if (cameraTransform == null)
             {
                 return;
@@ -57,7 +56,10 @@ namespace Game.Utilities
         private void LateUpdate()
         {
             // Reapplied every frame so any other rotation applied to the object is overridden.
-            transform.rotation = Quaternion.LookRotation(directionToCamera);
+            if (directionToCamera != Vector3.zero)
+            {
+                transform.rotation = Quaternion.LookRotation(directionToCamera);
+            }
         }
     }
 }

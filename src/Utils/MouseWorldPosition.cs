@@ -60,11 +60,10 @@ namespace Game.Utils
         {
             if (GetWorldPosition(screenPosition, out Vector3 targetPosition))
             {
-                // Normalized before flattening, so the result is shorter than unit length whenever
-                // the target differs in height from the origin.
-                Vector3 direction = (targetPosition - origin).normalized;
+                // Flattened before normalizing, so the result has unit length.
+                Vector3 direction = targetPosition - origin;
                 direction.y = 0; // Keep on horizontal plane
-                return direction;
+                return direction.normalized;
             }
             
             // Fallback to camera forward if no valid position

@@ -11,6 +11,11 @@ namespace Utils
     {
         [SerializeField] private Animator _animator;
 
+        /// <summary>
+        /// Long freezes of PauseRandomly still running; nothing resumes the animator during one.
+        /// </summary>
+        private int _longPauses;
+
         private void Start()
         {
             if (_animator == null)
@@ -34,7 +39,7 @@ namespace Utils
                 yield return new WaitForSeconds(pauseDuration);
                 
                 // Resume
-                _animator.speed = 1;
+                _animator.speed = _longPauses > 0 ? 0 : 1;
                 
                 // Wait a bit before next pause
                 yield return new WaitForSeconds(1.0f);
@@ -42,8 +47,8 @@ namespace Utils
         }
 
         /// <summary>
-        /// Runs alongside the endless loop, so either routine can set speed back to 1 and cut the
-        /// other's pause short.
+        /// Runs alongside the endless loop, which leaves the speed at 0 until the last long freeze
+        /// ends.
         /// </summary>
         public void PauseRandomly()
         {
@@ -56,11 +61,13 @@ namespace Utils
             float pauseDuration = Random.Range(1f, 5f);
             
             // Pause
+            _longPauses++;
             _animator.speed = 0;
             yield return new WaitForSeconds(pauseDuration);
             
             // Resume
-            _animator.speed = 1;
+            _longPauses--;
+            _animator.speed = _longPauses > 0 ? 0 : 1;
         }
     }
 }

@@ -32,6 +32,8 @@ namespace UnityEngine
 
         public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 
-        public float GetFloat(string name) => _values.GetValueOrDefault(StringToHash(name));
+        public float GetFloat(int id) => _values.GetValueOrDefault(id);
+
+        public float GetFloat(string name) => GetFloat(StringToHash(name));
     }
 }

@@ -207,7 +207,17 @@ namespace Game.Tests
         [Fact]
         public void J4_DigitKeysSelectAndTheBarShowsEachTypeWithItsKey()
         {
+            // With an icon prefab, under a canvas scaled as a canvas scaler would, each icon's image and key label keep their own scale.
+            Host.LoadScene(0);
+            var iconPrefab = new GameObject("IconPrefab");
+            Host.MarkPrefab(iconPrefab);
+            iconPrefab.AddComponent<Image>();
+            Host.SetField(game.Scene.Bar.GetComponent<ProjectileSelectionUI>(), "iconPrefab", iconPrefab);
+            game.Scene.Bar.parent.localScale = new Vector3(0.5f, 0.5f, 1f);
+            Run("wait 0.02");
             Start();
+            Assert.All(game.Scene.Bar.GetComponentsInChildren<ProjectileIconUI>().SelectMany(i => new[] { i.transform.Find("Icon"), i.transform.Find("KeyText") }),
+                t => Assert.Equal(Vector3.one, t.localScale));
             Assert.Equal("selection: [1] fire selected, [2] lightning available, [3] poison available, [4] ice available, "
                 + "[5] water available", Line("selection"));
             Run("key 3");

@@ -64,7 +64,7 @@ namespace Game.Tests
 
             Vector3 direction = mouse.GetDirectionFromPosition(new Vector3(0f, 2f, -4f), center);
             Assert.Equal(0f, direction.y);
-            Assert.True(Vector3.Distance(new Vector3(0f, 0f, 3f / Mathf.Sqrt(10f)), direction) < 1e-3f);
+            Assert.True(Vector3.Distance(new Vector3(0f, 0f, 1f), direction) < 1e-3f);
 
             cam.transform.rotation = Quaternion.Euler(-45f, 0f, 0f);
             Assert.False(mouse.GetWorldPosition(center, out Vector3 none));
@@ -96,6 +96,21 @@ namespace Game.Tests
             Assert.False(enemy.HasLineOfSight());
             wall.layer = 0;
             Assert.True(enemy.HasLineOfSight());
+        }
+
+        // The container may inject before Awake (as for a prefab copied while inactive): the agent still takes the settings.
+        [Fact]
+        public void RangedEnemyAgentTakesTheSettingsWhenInjectedBeforeAwake()
+        {
+            var enemy = new GameObject("Ranged");
+            enemy.SetActive(false);
+            var agent = enemy.AddComponent<NavMeshAgent>();
+            var container = new DiContainer();
+            container.BindInstance(ScriptableObject.CreateInstance<RangedEnemySettings>());
+            container.Inject(enemy.AddComponent<RangedEnemyMovement>());
+            enemy.SetActive(true);
+
+            Assert.Equal((5f, 5f, false, false), (agent.speed, agent.stoppingDistance, agent.updateRotation, agent.updateUpAxis));
         }
 
         [Fact]
