@@ -44,11 +44,11 @@ namespace Game.Systems
         /// </summary>
         public void Despawn<T>(T item) where T : class
         {
-            // The pool must also implement IDespawnableMemoryPool<T>. With no pool, the item is
-            // only logged and stays as it is.
+            // The registered pool must implement IMemoryPool<T>. With no pool, the item is only
+            // logged and stays as it is.
             if (pools.TryGetValue(typeof(T), out var pool))
             {
-                ((IDespawnableMemoryPool<T>)(IMemoryPool<T>)pool).Despawn(item);
+                ((IMemoryPool<T>)pool).Despawn(item);
             }
             else
             {

@@ -10,16 +10,11 @@ namespace Zenject
     {
     }
 
-    /// <summary>A pool that takes items back.</summary>
-    public interface IDespawnableMemoryPool<TValue> : IMemoryPoolBase
-    {
-        void Despawn(TValue item);
-    }
-
     /// <summary>A pool that hands items out and takes them back.</summary>
-    public interface IMemoryPool<TValue> : IDespawnableMemoryPool<TValue>
+    public interface IMemoryPool<TValue> : IMemoryPoolBase
     {
         TValue Spawn();
+        void Despawn(TValue item);
     }
 
     /// <summary>Settings of a BindMemoryPool binding, read when the pool is first resolved.</summary>
