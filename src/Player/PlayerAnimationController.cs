@@ -80,7 +80,7 @@ namespace Game.Player
                 
                 // Sets scale to (±1,1,1). It flips to -1 only when x is above 0.5, so moving right
                 // mirrors the sprite.
-                spriteRenderer.transform.localScale = Vector3.one - Vector3.right + (Vector3.right * (direction.x > 0.5 ? -1 : 1));
+                spriteRenderer.transform.localScale = new Vector3(direction.x > 0.5 ? -1 : 1, 1, 1);
             }
             else
             {
