@@ -1,4 +1,4 @@
-// Tests: the game's start (issue 6), played in the example's scene as its SceneContext and GameInstaller wire it.
+// Tests: the game's start, played in the example's scene as its SceneContext and GameInstaller wire it.
 using System;
 using System.Collections.Generic;
 using System.IO;
